@@ -1,0 +1,12 @@
+namespace Evaluator
+{
+	/// <summary>
+	/// Has no state or members yet; constructing it does nothing.
+	/// </summary>
+	public class Deck
+	{
+		public Deck ()
+		{
+		}
+	}
+}
