@@ -174,6 +174,10 @@ namespace ConsoleEngine
 			spriteTileList.Sprites.Add(sprite);
 		}
 		
+		public void drawSprite(int x, int y, int w, int h, int sx, int sy){
+			drawSprite(x, y, w, h, sx, sy, false, false);
+		}
+		
 		// x is pixel, y is pixel, n is number of tile to draw (left to right, top to bottom)
 		public void drawSprite(int x, int y, int n){
 			// Tile index n counts row by row. With 16 tiles per row, n=35 gives sx=3, sy=2.

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EntityEngine;
-using EntityEngine.Behaviours;
 using UIEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using Math = System.Math;
 
 namespace TankGame
 {

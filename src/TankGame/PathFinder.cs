@@ -3,6 +3,7 @@ using TiledMax;
 using System.Collections.Generic;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using EntityEngine;
+using Math = System.Math;
 
 namespace TankGame
 {

@@ -123,28 +123,28 @@ namespace TankGame
                             // both sides get the same composition.
                             for (int l = 0; l < apc; l++)
                             {
-                                gv.setTankDeployPosition(w, new Tank(0, Tank.APC));
-                                gv.setTankDeployPosition(w, new Tank(1, Tank.APC));
+                                gv.setTankDeployPosition(w, new Tank(0, Tank.TANK_TYPE_APC));
+                                gv.setTankDeployPosition(w, new Tank(1, Tank.TANK_TYPE_APC));
                             }
                             for (int l = 0; l < light; l++)
                             {
-                                gv.setTankDeployPosition(w, new Tank(0, Tank.LIGHT));
-                                gv.setTankDeployPosition(w, new Tank(1, Tank.LIGHT));
+                                gv.setTankDeployPosition(w, new Tank(0, Tank.TANK_TYPE_LIGHT));
+                                gv.setTankDeployPosition(w, new Tank(1, Tank.TANK_TYPE_LIGHT));
                             }
                             for (int l = 0; l < heavy; l++)
                             {
-                                gv.setTankDeployPosition(w, new Tank(0, Tank.HEAVY));
-                                gv.setTankDeployPosition(w, new Tank(1, Tank.HEAVY));
+                                gv.setTankDeployPosition(w, new Tank(0, Tank.TANK_TYPE_HEAVY));
+                                gv.setTankDeployPosition(w, new Tank(1, Tank.TANK_TYPE_HEAVY));
                             }
                             for (int l = 0; l < rocket; l++)
                             {
-                                gv.setTankDeployPosition(w, new Tank(0, Tank.ROCKET));
-                                gv.setTankDeployPosition(w, new Tank(1, Tank.ROCKET));
+                                gv.setTankDeployPosition(w, new Tank(0, Tank.TANK_TYPE_ROCKET));
+                                gv.setTankDeployPosition(w, new Tank(1, Tank.TANK_TYPE_ROCKET));
                             }
                             if (mcv)
                             {
-                                gv.setTankDeployPosition(w, new Tank(0, Tank.MCV));
-                                gv.setTankDeployPosition(w, new Tank(1, Tank.MCV));
+                                gv.setTankDeployPosition(w, new Tank(0, Tank.TANK_TYPE_MCV));
+                                gv.setTankDeployPosition(w, new Tank(1, Tank.TANK_TYPE_MCV));
                             }         
                             
                             

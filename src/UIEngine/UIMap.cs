@@ -1,5 +1,5 @@
 using EntityEngine;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Input2;
+using static Sce.PlayStation.HighLevel.GameEngine2D.Base.Input2;
 
 using ConsoleEngine;
 
