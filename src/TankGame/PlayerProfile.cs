@@ -74,9 +74,9 @@ namespace TankGame
                     // Just meets the hand - CALL
                     return ACTION_CALL;
                 }
-                else if (rank < getMinimumHand())
+                else if (rank > getMinimumHand())
                 {
-                    // Lower than acceptable hand - FOLD
+                    // Worse than acceptable hand - FOLD
                     return ACTION_FOLD;
                 }
                 else
