@@ -77,6 +77,18 @@ namespace TankGame.Tests
 			return done();
 		}
 
+		/// <summary>
+		/// The first tile of a layer holding the id, or (-1, -1).
+		/// </summary>
+		public static (int x, int y) Find(Map m, int layer, int id)
+		{
+			for (int y = 0; y < m.Height; y++)
+				for (int x = 0; x < m.Width; x++)
+					if (m.getTileId(x, y, layer) == id)
+						return (x, y);
+			return (-1, -1);
+		}
+
 		public static UIComponent Top()
 		{
 			return Field<List<UIComponent>>(UIContainer.getContainer(), "stack")[0];
