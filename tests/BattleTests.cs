@@ -330,6 +330,23 @@ namespace TankGame.Tests
 		}
 
 		[Fact]
+		public void EveryMissionStartsWithBothSidesAsItsTypeNeeds()
+		{
+			var w = Game.Start();
+			for (int m = 0; m < MapView.missions.Length; m++)
+			{
+				var gv = new GameView(w, m);
+				var tanks = gv.battleGrid.Cast<Tank>().Where(t => t != null).ToList();
+				Assert.Contains(tanks, t => t.side == 0);
+				Assert.Contains(tanks, t => t.side == 1);
+				int type = MapView.missions[m].missionType;
+				Assert.Equal(type == MapView.MISSION_TYPE_MCV ? 2 : 0, tanks.Count(t => t.type == Tank.TANK_TYPE_MCV));
+				gv.endTurn(w);
+				Assert.Equal(type == MapView.MISSION_TYPE_DEFEND, gv.battleGrid.Cast<Tank>().Count(t => t != null) > tanks.Count);
+			}
+		}
+
+		[Fact]
 		public void Job14_PauseResumesEndsTheTurnOrEscapes()
 		{
 			var w = Game.Start();
