@@ -24,16 +24,6 @@ namespace TankGame.Tests
 			return gv;
 		}
 
-		/// <summary>
-		/// Five cards by rank (0 deuce .. 12 ace) and suit (0 clubs .. 3 spades).
-		/// </summary>
-		static int[] Hand(params (int rank, int suit)[] cards)
-		{
-			int[] deck = new int[52];
-			EVA.init_deck(deck);
-			return cards.Select(c => deck[c.suit * 13 + c.rank]).ToArray();
-		}
-
 		static int Position(CardView cv)
 		{
 			return Game.Field<int>(cv, "playPosition");
@@ -141,8 +131,8 @@ namespace TankGame.Tests
 			Assert.Equal(10, hand.Concat(Game.Field<int[]>(cv, "computerHand")).Distinct().Count(c => c > 0));
 
 			// Three of a kind is mission 2's special hand; a pair is Kate's minimum, so she calls.
-			Hand((5, 0), (5, 1), (5, 2), (9, 0), (11, 3)).CopyTo(hand, 0);
-			Hand((2, 0), (2, 1), (7, 2), (9, 1), (12, 3)).CopyTo(Game.Field<int[]>(cv, "computerHand"), 0);
+			Game.Hand((5, 0), (5, 1), (5, 2), (9, 0), (11, 3)).CopyTo(hand, 0);
+			Game.Hand((2, 0), (2, 1), (7, 2), (9, 1), (12, 3)).CopyTo(Game.Field<int[]>(cv, "computerHand"), 0);
 			Game.Run(w, 6, "square", "", "", "", "cross", "");
 			Assert.True(Game.RunUntil(w, () => !(Game.Top() is CardView), 40));
 			Assert.True(Game.RunUntil(w, () => gv.hurtCount == 0, 100));

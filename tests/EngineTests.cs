@@ -269,28 +269,25 @@ namespace TankGame.Tests
 		[Fact]
 		public void HandsRankByCategoryWithTheAceLowStraightAndTies()
 		{
-			int[] deck = new int[52];
-			EVA.init_deck(deck);
-			int[] H(params (int rank, int suit)[] cards) { return cards.Select(c => deck[c.suit * 13 + c.rank]).ToArray(); }
 			int[][] strongestFirst = {
-				H((12, 3), (11, 3), (10, 3), (9, 3), (8, 3)),
-				H((12, 1), (0, 1), (1, 1), (2, 1), (3, 1)),
-				H((4, 0), (4, 1), (4, 2), (4, 3), (0, 0)),
-				H((4, 0), (4, 1), (4, 2), (0, 3), (0, 0)),
-				H((12, 2), (11, 2), (10, 2), (9, 2), (7, 2)),
-				H((4, 0), (3, 1), (2, 2), (1, 3), (0, 0)),
-				H((12, 0), (0, 1), (1, 2), (2, 3), (3, 0)),
-				H((4, 0), (4, 1), (4, 2), (9, 3), (0, 0)),
-				H((4, 0), (4, 1), (9, 2), (9, 3), (0, 0)),
-				H((4, 0), (4, 1), (11, 2), (9, 3), (0, 0)),
-				H((12, 0), (11, 1), (10, 2), (9, 3), (7, 0)),
-				H((5, 0), (3, 1), (2, 2), (1, 3), (0, 1)) };
+				Game.Hand((12, 3), (11, 3), (10, 3), (9, 3), (8, 3)),
+				Game.Hand((12, 1), (0, 1), (1, 1), (2, 1), (3, 1)),
+				Game.Hand((4, 0), (4, 1), (4, 2), (4, 3), (0, 0)),
+				Game.Hand((4, 0), (4, 1), (4, 2), (0, 3), (0, 0)),
+				Game.Hand((12, 2), (11, 2), (10, 2), (9, 2), (7, 2)),
+				Game.Hand((4, 0), (3, 1), (2, 2), (1, 3), (0, 0)),
+				Game.Hand((12, 0), (0, 1), (1, 2), (2, 3), (3, 0)),
+				Game.Hand((4, 0), (4, 1), (4, 2), (9, 3), (0, 0)),
+				Game.Hand((4, 0), (4, 1), (9, 2), (9, 3), (0, 0)),
+				Game.Hand((4, 0), (4, 1), (11, 2), (9, 3), (0, 0)),
+				Game.Hand((12, 0), (11, 1), (10, 2), (9, 3), (7, 0)),
+				Game.Hand((5, 0), (3, 1), (2, 2), (1, 3), (0, 1)) };
 			int[] values = strongestFirst.Select(EVA.eval_5hand).ToArray();
 			Assert.Equal((1, 10, 1609, 7462), (values[0], values[1], values[6], values[11]));
 			Assert.Equal(values.OrderBy(v => v), values);
 			Assert.Equal(new[] { 1, 1, 2, 3, 4, 5, 5, 6, 7, 8, 9, 9 }, values.Select(EVA.hand_rank));
 			Assert.Equal("Straight", EVA.value_str[EVA.hand_rank(values[6])]);
-			Assert.Equal(values[5], EVA.eval_5hand(H((4, 1), (3, 2), (2, 3), (1, 0), (0, 2))));
+			Assert.Equal(values[5], EVA.eval_5hand(Game.Hand((4, 1), (3, 2), (2, 3), (1, 0), (0, 2))));
 		}
 
 		[Fact]

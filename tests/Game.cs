@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using ConsoleEngine;
 using EntityEngine;
+using Evaluator;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using TiledMax;
@@ -87,6 +89,16 @@ namespace TankGame.Tests
 					if (m.getTileId(x, y, layer) == id)
 						return (x, y);
 			return (-1, -1);
+		}
+
+		/// <summary>
+		/// Five cards by rank (0 deuce .. 12 ace) and suit (0 clubs .. 3 spades).
+		/// </summary>
+		public static int[] Hand(params (int rank, int suit)[] cards)
+		{
+			int[] deck = new int[52];
+			EVA.init_deck(deck);
+			return cards.Select(c => deck[c.suit * 13 + c.rank]).ToArray();
 		}
 
 		public static UIComponent Top()

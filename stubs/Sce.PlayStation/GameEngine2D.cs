@@ -21,7 +21,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public Camera Camera { get; } = new Camera();
 		public List<Node> Children { get; } = new List<Node>();
 		public void AddChild(Node child) { Children.Add(child); }
-		public void RemoveAllChildren(bool dispose_cleanup) { Children.Clear(); }
+		public void RemoveAllChildren(bool disposeCleanup) { Children.Clear(); }
 	}
 
 	public class GL
@@ -35,12 +35,12 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public GL GL { get; private set; }
 		public Scene CurrentScene { get; private set; }
 
-		public static void Initialize(uint sprites_capacity, uint draw_helpers_capacity, GraphicsContext context)
+		public static void Initialize(uint spritesCapacity, uint drawHelpersCapacity, GraphicsContext context)
 		{
 			Instance = new Director { GL = new GL { Context = context ?? new GraphicsContext() } };
 		}
 
-		public void RunWithScene(Scene scene, bool manual_loop) { CurrentScene = scene; }
+		public void RunWithScene(Scene scene, bool manualLoop) { CurrentScene = scene; }
 		public void Update() { }
 		public void Render() { }
 		public void PostSwap() { }
@@ -50,7 +50,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	{
 		public Texture2D Texture { get; private set; }
 		public TextureInfo(Texture2D texture) { Texture = texture; }
-		public TextureInfo(Texture2D texture, Vector2i num_tiles) : this(texture) { }
+		public TextureInfo(Texture2D texture, Vector2i numTiles) : this(texture) { }
 		public void Dispose() { Texture.Dispose(); }
 	}
 
