@@ -182,6 +182,17 @@ namespace TankGame.Tests
 			Assert.False(Game.Field<bool>(Game.Top(), "playerBets"));
 			Assert.Contains(enemies, e => e.Key.moved && e.Key.turned && e.Key.fired);
 			Assert.Equal(0, gv.battleGrid[w.cursor_x, w.cursor_y].side);
+
+			// Alone against a light tank facing it, the enemy's light tank heads for its blind side.
+			gv = Battle(w, 2);
+			Tank light = gv.battleGrid[4, 8];
+			foreach (var t in gv.battleGrid.Cast<Tank>().Where(t => t != null && t != light && t != gv.battleGrid[13, 8]).ToList())
+				gv.killTank(t);
+			gv.setTankPosition(11, 8, w, light);
+			light.setDirection(Tank.RIGHT);
+			gv.endTurn(w);
+			Assert.True(Game.RunUntil(w, () => Game.Field<bool>(gv, "targetReady"), 500));
+			Assert.True(w.cursor_x < 11 && Math.Abs(w.cursor_y - 8) < 11 - w.cursor_x);
 		}
 
 		[Fact]
@@ -312,7 +323,7 @@ namespace TankGame.Tests
 			defence.endTurn(w);
 			Assert.Equal(1, defence.battleGrid[17, 10].side);
 			Assert.Equal(Tank.TANK_TYPE_APC, defence.battleGrid[17, 10].type);
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < 8; i++)
 				defence.endTurn(w);
 			Assert.False(defence.isGameWon(w));
 			defence.endTurn(w);

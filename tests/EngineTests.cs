@@ -137,6 +137,15 @@ namespace TankGame.Tests
 			menu.AddOption("Map", 101, 0);
 			menu.AddOption("Quit", 103, 7);
 			ui.push(menu);
+			float Marker()
+			{
+				w.console.frameStart();
+				menu.draw(w);
+				var drawn = Drawn(w);
+				Assert.Equal(7, drawn.Count(s => s.Quad.S.X == 16));
+				return drawn.Single(s => s.Tile.X == 2 && s.Tile.Y == 0).Quad.T.Y;
+			}
+			float first = Marker();
 			var overlay = new UIMap();
 			ui.push(overlay);
 			Assert.True(ui.isOnTop(overlay));
@@ -145,10 +154,16 @@ namespace TankGame.Tests
 			Assert.False(ui.isOnTop(overlay));
 			Game.Run(w, 4, "down", "", "cross", "");
 			Assert.Equal(new[] { (103, 7) }, commands.handled);
+			Assert.Equal(first - 32, Marker());
 			Game.Run(w, 2, "circle", "");
 			Assert.Equal(0, ui.getStackSize());
 
-			ui.push(new ListBox("One line\nand another", 2, 2, 10, 4, w));
+			var list = new ListBox("One line\nand another", 2, 2, 10, 4, w);
+			ui.push(list);
+			w.console.frameStart();
+			list.draw(w);
+			var rows = Drawn(w).Where(s => s.Quad.S.X == 16).GroupBy(s => s.Quad.T.Y).Select(g => (g.Key, g.Count())).ToList();
+			Assert.Equal(new[] { (272f - 16 - 6, 7), (272f - 16 - 20, 3), (272f - 16 - 34, 7) }, rows);
 			Game.Run(w, 2, "circle", "");
 			Assert.Equal(0, ui.getStackSize());
 
@@ -226,6 +241,20 @@ namespace TankGame.Tests
 				With(new CardRenderer()), new Tank(1, Tank.TANK_TYPE_HEAVY), With(new TextRenderer("Rage")) };
 			var sprites = entities.Select(e => { w.console.frameStart(); e.draw(w); return Drawn(w).Count; });
 			Assert.Equal(new[] { 1, 1, 2, 2, 2, 4 }, sprites);
+
+			var wide = entities[2];
+			wide.faceLeft = true;
+			wide.tilex = 4;
+			w.console.frameStart();
+			wide.draw(w);
+			Assert.Equal(new[] { 5, 4 }, Drawn(w).OrderBy(s => s.Quad.T.X).Select(s => s.Tile.X));
+			var small = entities[1];
+			small.frame = 100;
+			small.frameMax = 2;
+			small.draw(w);
+			w.console.frameStart();
+			small.draw(w);
+			Assert.Equal(small.tilex, Drawn(w).Single().Tile.X);
 
 			var words = new Entity(1, 1) { flash = true };
 			words.addRenderer(new TextRenderer("Recover"));
@@ -312,6 +341,7 @@ namespace TankGame.Tests
 			Assert.All(worse, a => Assert.NotEqual(PlayerProfile.ACTION_CALL, a));
 			Assert.All(Enumerable.Range(0, 200), i => Assert.Equal(PlayerProfile.ACTION_BET, profile.getAction(4)));
 			Assert.All(Enumerable.Range(0, 200), i => Assert.NotEqual(PlayerProfile.ACTION_FOLD, profile.getAction(8)));
+			Assert.True(Enumerable.Range(0, 200).Count(i => profile.getBet(9, 100) == 1) > 150);
 		}
 	}
 }

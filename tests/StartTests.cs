@@ -31,6 +31,14 @@ namespace TankGame.Tests
 			}
 			Assert.True(y[0] < y[1] && y[1] < y[2]);
 
+			// A timeline key whose object has no file keeps no object to tween to.
+			string dir = Directory.CreateTempSubdirectory().FullName + "/";
+			File.Copy("/Application/logo/logo.png", dir + "logo.png");
+			File.WriteAllText(dir + "empty.scml", File.ReadAllText("/Application/logo/logo.scml").Replace("file=\"0\" x=\"0\" y=\"0\"", "x=\"0\" y=\"0\""));
+			w.console.scene.RemoveAllChildren(true);
+			new PSMSpriterModel(dir, "empty.scml").draw(0, 0, 0, 1, false, 0, Vector4.One, 750, w.console.scene);
+			Assert.Equal(-64, w.console.scene.Children.OfType<SpriteUV>().First().Position.Y);
+
 			var splash = new SplashView(w);
 			UIContainer.getContainer().push(splash);
 			Game.Run(w, 3);

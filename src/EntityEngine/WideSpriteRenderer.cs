@@ -20,9 +20,11 @@ namespace EntityEngine
             // The frame advances every draw; ten draws per tile, wrapping after frameMax.
             e.frame++;
             if (e.frame / 10 > e.frameMax) e.frame = 0;
-            w.console.drawSprite(x, y, e.tilex + e.frame / 10, e.tiley, e.faceLeft, e.yflip);
-            // The second half sits one tile to the right, using the next tile column.
-            w.console.drawSprite(x + (int)e.w, y, e.tilex + e.frame / 10 + 1, e.tiley, e.faceLeft, e.yflip);
+            // The second half sits one tile to the right, using the next tile column; facing left,
+            // the mirrored halves swap sides.
+            int l = e.faceLeft ? 1 : 0;
+            w.console.drawSprite(x, y, e.tilex + e.frame / 10 + l, e.tiley, e.faceLeft, e.yflip);
+            w.console.drawSprite(x + (int)e.w, y, e.tilex + e.frame / 10 + 1 - l, e.tiley, e.faceLeft, e.yflip);
         }
 
         private int count;

@@ -350,7 +350,7 @@ namespace EntityEngine
             if (val / 10 % 2 == 0)
                 drawChips(red, large, (val % 10), x + (val / 10) * dX, y + dY);
 
-            var w = measureString("" + val);
+            var w = measureString("" + oval);
             if (large && val > 0)
                 drawString(x - w / 2 + 1, y + 28, "" + oval);
         }
@@ -578,7 +578,7 @@ namespace EntityEngine
             if (message == null)
             {
                 tickerString = null;
-                mr = 0;
+                fr = 0;
             }
             else if (tickerString == null)
             {

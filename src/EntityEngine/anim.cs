@@ -60,9 +60,8 @@ namespace EntityEngine{
 			// SpriteRenderer.
 			wo.console.drawSpriteSmall (xx, yy, e.tilex + e.frame / 5, e.tiley,!e.faceLeft,e.yflip);
 			e.frame++;
-			// Wraps at frameMax*5, so tiles 0..frameMax-1 are shown. The equality test means a
-			// frame already past that value keeps counting.
-			if (e.frame == e.frameMax * 5)
+			// Wraps at frameMax*5, so tiles 0..frameMax-1 are shown.
+			if (e.frame >= e.frameMax * 5)
 				e.frame = 0;
 		}
 	}

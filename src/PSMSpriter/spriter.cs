@@ -88,8 +88,9 @@ namespace PSMSpriter{
 					PSMSpriterObject obj = (PSMSpriterObject)current_object;
 					float angle_diff = 0;
 					float ox,oy,oscale_x,oscale_y,oangle_diff,orotx,oroty;
-					if(tweenTo!=null){
-						// Only the first object of the target key is tweened against.
+					if(tweenTo!=null && tweenTo.objects.Count>0){
+						// Only the first object of the target key is tweened against; a target
+						// key left with no objects draws this one static.
 						PSMSpriterObject tt = (PSMSpriterObject)tweenTo.objects[0];
 						// When the target key's time is earlier than this one (wrap-around), the
 						// span runs to the animation length. For example, time 800, target 0,

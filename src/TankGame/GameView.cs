@@ -505,8 +505,8 @@ namespace TankGame
 											// Test what we would win, make sure that positive outcomes are encouraged
 											int myChips = 0;
 											int opponentMaxChips = 2;
-											int rx = selected.txp - to.txp;
-											int ry = selected.typ - to.typ;
+											int rx = i % 20 - to.txp;
+											int ry = i / 20 - to.typ;
 											myChips = getMinBet (rx, ry, to.direction);
 											// A bet of 0 adds 10 and a bet of 2 adds 0, so tiles
 											// facing a weak side are favoured.
@@ -847,12 +847,9 @@ namespace TankGame
 						}
 					}
 				}
-				// Chips shown while Square is held also count towards numTargets, so the count
-				// then shown includes them.
 				if (Input2.GamePad0.Square.Down) { // always draw the team chips...
 					if (battleGrid [i % 20, i / 20] != null) {
 						w.drawChipPool (battleGrid [i % 20, i / 20].side == 1, true, false, battleGrid [i % 20, i / 20].chips, i % 20 * 32 + 16, i / 20 * 32 - 32);
-						numTargets++;
 					}
 				}
 			}
@@ -1140,8 +1137,8 @@ namespace TankGame
 			}
 			if (!hasBase && mcvBattle)
 				return true; // Can't win if they don't have their base...
-			// Surviving more than 3 full rounds in mission type 2 counts as a win.
-			if (!skirmish && turnsTaken > 3 && MapView.missions [w.levelNumber].missionType == 2)
+			// Surviving more than 4 full rounds in mission type 2 counts as a win.
+			if (!skirmish && turnsTaken > 4 && MapView.missions [w.levelNumber].missionType == 2)
 				return true; // must have escaped...
 			return !hasOwn;
 		}

@@ -99,7 +99,7 @@ namespace TankGame
                 // is 1.
                 return r.Next(chips)+1;
             }
-            else if (rank == getMinimumHand())
+            else if (rank >= getMinimumHand())
             {
                 return 1;
             }

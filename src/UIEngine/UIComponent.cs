@@ -64,6 +64,10 @@ namespace UIEngine
             // draw the box
             var y = 144 - (2 + commands.Count) * 8;
             wo.drawBox(0, y, 20, 2 + commands.Count);
+            // one option a row inside the border, the marker beside the chosen one
+            for (int i = 0; i < commands.Count; i++)
+                wo.drawString(wo.console.tile_s * 2, y + (i + 1) * wo.console.tile_s + padding, commands[i].text);
+            wo.console.drawSprite(wo.console.tile_s, y + (position + 1) * wo.console.tile_s, 2, 31);
 
             if (UIContainer.getContainer().isOnTop(this))
             {
@@ -292,7 +296,9 @@ namespace UIEngine
             wo.drawBox(x, y, w, h);
             start = 0;
             len = 0;
-            for (string line = NextPage(wo); line != null; line = NextPage(wo)) { }
+            int row = 0;
+            for (string line = NextPage(wo); line != null; line = NextPage(wo))
+                wo.drawString(x + padding, y + padding + row++ * 14, line);
         }
 
         bool nextWord()
@@ -323,7 +329,7 @@ namespace UIEngine
             if (start + len >= text.Length) return null;
             start += len;
             len = 0;
-            if (text[start] == ' ') start++;
+            if (text[start] == ' ' || text[start] == '\n') start++;
             do
             {
                 if (nextWord())

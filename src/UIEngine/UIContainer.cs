@@ -58,7 +58,10 @@ namespace UIEngine
 			for(i = 0;i<stack.Count;i++){
 				// The first component returning true consumes the update, so screens beneath it
 				// are not updated this frame.
-				if(stack[i].update (w)) return true;
+				UIComponent c = stack[i];
+				if(c.update (w)) return true;
+				// A component that popped itself moved the ones beneath it up by one.
+				if(!stack.Contains(c)) i--;
 			}
 			return false;
 		}
