@@ -148,7 +148,6 @@ public class TrackBehaviour : Behaviour
         {
             if (e.dead) { ler.Add(e); }
             float t = (float)(Math.Atan2(track.x - e.x, track.y - e.y));
-            float d = (float)(Math.Abs(track.x - e.x) + Math.Abs(track.y - e.y));
             if (!track.dead)
             {
                 e.xv = (float)Math.Sin(t) * spd;

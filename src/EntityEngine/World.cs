@@ -5,7 +5,6 @@ using ConsoleEngine;
 using TankGame;
 using UIEngine;
 using Sce.PlayStation.Core.Services;
-using ConsoleEngine;
 using System.Collections.Generic;
 using System.IO;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;

@@ -87,7 +87,7 @@ namespace PSMSpriter{
 				} else if(current_object is PSMSpriterObject){
 					PSMSpriterObject obj = (PSMSpriterObject)current_object;
 					float angle_diff = 0;
-					float ox,oy,oscale_x,oscale_y,oangle_diff,orotx,oroty;
+					float ox,oy,oscale_x,oscale_y,orotx,oroty;
 					if(tweenTo!=null && tweenTo.objects.Count>0){
 						// Only the first object of the target key is tweened against; a target
 						// key left with no objects draws this one static.

@@ -33,7 +33,6 @@ namespace TankGame
 		}
 		public static void Main (string[] args)
 		{
-			Random ran = new Random();
 			ConsoleCore cc = new ConsoleCore();//We have a terminal!
 			cc.loadSprites("/Application/Resources/sprites.png",32,32);
 			world = new World();

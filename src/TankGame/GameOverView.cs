@@ -80,8 +80,6 @@ namespace TankGame
 
             wo.console.translate(0, s);
 
-            int b = Input2.GamePad0.Cross.Down ? 2 : 1;
-
             wo.plates.rawdraw(0, -16, 27, wo.console);
             
             int sw = wo.measureString(missionName);

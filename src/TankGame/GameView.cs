@@ -504,7 +504,6 @@ namespace TankGame
 
 											// Test what we would win, make sure that positive outcomes are encouraged
 											int myChips = 0;
-											int opponentMaxChips = 2;
 											int rx = i % 20 - to.txp;
 											int ry = i / 20 - to.typ;
 											myChips = getMinBet (rx, ry, to.direction);

@@ -124,8 +124,7 @@ namespace TankGame
 			moves = new List<int[]>();
 			// Arguments are swapped: the walk starts at the destination and descends levels back
 			// to the start tile.
-			bool ans = walk(null, dx, dy, sx, sy, 0, 0);
-			return ans;
+			return walk(null, dx, dy, sx, sy, 0, 0);
 		}
 		private void findPath(int sx, int sy, Map m){
 			readyPath(sx, sy, 1);

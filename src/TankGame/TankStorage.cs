@@ -184,8 +184,7 @@ namespace TankGame
 
 		public bool hasClearedJoker(int joker)
 		{
-			bool cleared = jokers[joker];
-			return cleared;
+			return jokers[joker];
 		}
 		
 		public void missionCleared(int mission, int rank)

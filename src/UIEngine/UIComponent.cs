@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sce.PlayStation.Core.Graphics;
 using TankGame;
-using ConsoleEngine; 
 using ConsoleEngine;
 using EntityEngine;
 using Sce.PlayStation.Core.Input;
