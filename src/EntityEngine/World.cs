@@ -211,7 +211,7 @@ namespace EntityEngine
             {
                 case CMD_LOAD_LEVEL:
                     console.stopMusic();
-                    console.playOnce(17);
+                    console.playOnce(ConsoleCore.S_DRAMA);
                     console.crazyFadeToBlack();
 
                     PlayerProfile.loadPlayerProfile(MapView.missions[val].person);
@@ -719,7 +719,7 @@ namespace EntityEngine
 
         public void rocket(int x, int y, List<Entity> list, int delay, Tank target, int dmg)
         {
-            console.play(5);
+            console.play(ConsoleCore.S_MISSILE);
             var e = new Entity(64 + delay / 5, 64 + delay / 5);
             e.x = x;
             e.y = y - console.height - delay;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using EntityEngine;
+using ConsoleEngine;
 using UIEngine;
 
 
@@ -31,7 +32,7 @@ namespace TankGame
                 {
                     w.smoke((int)e.x, (int)e.y, w.toBeAddedToInert);
                 }
-                w.console.play(4);
+                w.console.play(ConsoleCore.S_EXPLODE);
 
                 if(target != null)
                     target.addBehaviour(new HurtBehaviour(e.collectValue, w));
@@ -77,7 +78,7 @@ namespace TankGame
                     // always counts as a kill.
                     if (t.chips == 0)
                     {
-                        w.console.play(4);
+                        w.console.play(ConsoleCore.S_EXPLODE);
                         w.explosion((int)e.x, (int)e.y, w.toBeAddedToInert);
                         for (int i = 0; i < 13; i++)
                         {

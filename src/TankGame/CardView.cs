@@ -1,6 +1,7 @@
 using System.Threading;
 using UIEngine;
 using EntityEngine;
+using ConsoleEngine;
 using Evaluator;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -674,7 +675,7 @@ namespace TankGame
                     {
                         if (cross)
                         {
-                            w.console.play(PLAY_PLAYER_WIN);
+                            w.console.play(ConsoleCore.S_TONE_GOOD);
                             playPosition = PLAY_BET;
                             // A player who cannot reach the computer's blind goes all in and skips
                             // straight to the showdown. Otherwise the player's minimum is raised
@@ -692,7 +693,7 @@ namespace TankGame
                         }
                         else if (circle)
                         {
-                            w.console.play(PLAY_FOLDED);
+                            w.console.play(ConsoleCore.S_TONE_BAD);
                             // Folding costs the player their own minimum bet, which becomes the
                             // damage taken.
                             payout = playerMinBet;
@@ -701,7 +702,7 @@ namespace TankGame
                         }
                         else if (square)
                         {
-                            w.console.play(PLAY_PLAYER_WIN);
+                            w.console.play(ConsoleCore.S_TONE_GOOD);
                             // A call is clamped between the larger blind and the player's pool.
                             // Setting called makes PLAY_BET resolve on the next tick without
                             // waiting for input.
@@ -750,14 +751,14 @@ namespace TankGame
                 case PLAY_PLAYER_FOLD_CALL:
                     if (circle)
                     {
-                        w.console.play(PLAY_FOLDED);
+                        w.console.play(ConsoleCore.S_TONE_BAD);
                         payout = playerMinBet;
                         playPosition = PLAY_FOLDED;
                     }
                     if (square)
                     {
                         //call
-                        w.console.play(PLAY_PLAYER_WIN);
+                        w.console.play(ConsoleCore.S_TONE_GOOD);
                         // Calling matches the computer's bet but never goes past the player's
                         // pool, and never drops below what the player already put in.
                         playerBet = System.Math.Min(playerMaxBet, System.Math.Max(computerBet, playerBet));
@@ -770,7 +771,7 @@ namespace TankGame
                     // away instead.
                     if (cross || called)
                     {
-                        w.console.playOnce(PLAY_PLAYER_WIN);
+                        w.console.playOnce(ConsoleCore.S_TONE_GOOD);
 
                         //Computer ActionDoSomething
                         int eva = EVA.eval_5hand(computerHand);
@@ -973,7 +974,7 @@ namespace TankGame
                 w.explosion(tankToShoot.txp * 32 + 16, tankToShoot.typ * 32 + 16, w.inert);
                 for (int i = 0; i < 13; i++)
                     w.smoke(tankToShoot.txp * 32 + 16, tankToShoot.typ * 32 + 16, w.inert);
-                w.console.playOnce(4);
+                w.console.playOnce(ConsoleCore.S_EXPLODE);
             }
         }
         public void missileTank(int x, int y, int chips, int delay, bool special, World w)

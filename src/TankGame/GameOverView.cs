@@ -1,5 +1,6 @@
 using System;
 using EntityEngine;
+using ConsoleEngine;
 using UIEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -141,7 +142,7 @@ namespace TankGame
                 if (counter < appearTime) counter++;
                 else if (Sce.PlayStation.HighLevel.GameEngine2D.Base.Input2.GamePad0.Cross.Press)
                 {
-                    w.console.play(12);
+                    w.console.play(ConsoleCore.S_TONE_GOOD);
                     done = true;                    
                 }
                 return true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EntityEngine;
+using ConsoleEngine;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -230,7 +231,7 @@ namespace TankGame
 				burnTanks [0].addBehaviour (new HurtBehaviour (1, w));
 				for (int i = 0; i < 6; i++)
 					w.fire ((int)burnTanks [0].x, (int)burnTanks [0].y, w.toBeAddedToInert);
-				w.console.play (4);
+				w.console.play (ConsoleCore.S_EXPLODE);
 				w.console.happy ();
 				burnTanks.RemoveAt (0);
 				delay ();
@@ -241,7 +242,7 @@ namespace TankGame
 				recoverTanks [0].effect = -1;
 				w.words (recoverTanks [0].x, recoverTanks [0].y, "Recover", w.inert);
 				recoverTanks.RemoveAt (0);
-				w.console.play (12);
+				w.console.play (ConsoleCore.S_TONE_GOOD);
 				delay ();
 				return true;
 			}
@@ -303,7 +304,7 @@ namespace TankGame
 							selected = battleGrid [w.cursor_x, w.cursor_y];
 							if (!selected.moved) {
 								pf = new PathFinder (w.level, selected, battleGrid);
-								w.console.play (12);
+								w.console.play (ConsoleCore.S_TONE_GOOD);
 							}
 							// A tank that has both moved and fired cannot be selected again this
 							// turn.
@@ -321,7 +322,7 @@ namespace TankGame
 					focus (selected.txp, selected.typ, w);
 					pf = new PathFinder (w.level, selected, battleGrid);
 					targetReady = false;
-					w.console.play (12);
+					w.console.play (ConsoleCore.S_TONE_GOOD);
 					delay ();
 				}
 			} else if (selected != null) {
@@ -344,7 +345,7 @@ namespace TankGame
 							}
 							return true;
 						} else if (circle) {
-							w.console.play (13);
+							w.console.play (ConsoleCore.S_TONE_BAD);
 							pf = null;
 							selected = null;
 							return true;
@@ -388,11 +389,11 @@ namespace TankGame
 						if (osx > 640 - w.console.width)
 							osx = 640 - w.console.width;
 						if (cross) {
-							w.console.play (12);
+							w.console.play (ConsoleCore.S_TONE_GOOD);
 							selected.turned = true;
 							return true;
 						} else if (circle) {
-							w.console.play (13);
+							w.console.play (ConsoleCore.S_TONE_BAD);
 							// Undoing a move restores last_x and last_y and the saved PathFinder.
 							// This is refused when effect is 1, because endTurn keeps such tanks
 							// as already moved.
@@ -417,7 +418,7 @@ namespace TankGame
 
 						cursor (w);
 						if (cross && PathFinder.canAttack (selected.txp, selected.typ, w.cursor_x, w.cursor_y, w.level) && battleGrid [w.cursor_x, w.cursor_y] != null && battleGrid [w.cursor_x, w.cursor_y] != selected && battleGrid [w.cursor_x, w.cursor_y].side != selected.side) {
-							w.console.play (12);
+							w.console.play (ConsoleCore.S_TONE_GOOD);
 							focus (w.cursor_x, w.cursor_y, w);
 							otherTank = battleGrid [w.cursor_x, w.cursor_y];
 							int myChips = 0;
@@ -442,7 +443,7 @@ namespace TankGame
 							UIContainer.getContainer ().push (new CardView (this, myChips, selected.chips, opponentMaxChips, otherTank.chips, true));
 							return true;
 						} else if (circle) {
-							w.console.play (13);
+							w.console.play (ConsoleCore.S_TONE_BAD);
 							selected.fired = true;
 							selected = null;
 							return true;
@@ -541,7 +542,7 @@ namespace TankGame
 						// w.cursor_x and w.cursor_y, so the cursor must not move in between.
 						focus (bestpos % 20, bestpos / 20, w);
 						delay ();
-						w.console.play (12);
+						w.console.play (ConsoleCore.S_TONE_GOOD);
 						targetReady = true;
 						return true;
 					} else if (selected.moved && !selected.turned) {
@@ -575,7 +576,7 @@ namespace TankGame
 						selected.setDirection (bestdir);
 						selected.turned = true;
 						delay ();
-						w.console.play (12);
+						w.console.play (ConsoleCore.S_TONE_GOOD);
 						return true;
 					} else if (selected.moved && selected.turned) {
 						if (selected.fired) {
@@ -606,7 +607,7 @@ namespace TankGame
 							if (selected.effect == 4)
 								opponentMaxChips = selected.chips;
 							focus (w.cursor_x, w.cursor_y, w);
-							w.console.play (12);
+							w.console.play (ConsoleCore.S_TONE_GOOD);
 							UIContainer.getContainer ().push (new CardView (this, myChips, otherTank.chips, opponentMaxChips, selected.chips, false));
 							selected.fired = true;
 							return true;
@@ -654,7 +655,7 @@ namespace TankGame
 
 							focus (bestpos % 20, bestpos / 20, w);
 							delay ();
-							w.console.play (13);
+							w.console.play (ConsoleCore.S_TONE_BAD);
 							targetReady = true;
 						}
 					}

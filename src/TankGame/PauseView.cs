@@ -1,5 +1,6 @@
 using System;
 using EntityEngine;
+using ConsoleEngine;
 using UIEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -27,7 +28,7 @@ namespace TankGame
         {
             this.gv = gv;
             gv.block = true;
-            w.console.play(12);
+            w.console.play(ConsoleCore.S_TONE_GOOD);
         }
 
         public override void draw(World wo)
@@ -138,7 +139,7 @@ namespace TankGame
                 else if (Input2.GamePad0.Cross.Press)
                 {                    
                     done = true;
-                    w.console.play(12);
+                    w.console.play(ConsoleCore.S_TONE_GOOD);
                 }
                 return true;
             }

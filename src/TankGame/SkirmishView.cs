@@ -1,5 +1,6 @@
 using System;
 using EntityEngine;
+using ConsoleEngine;
 using UIEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -112,7 +113,7 @@ namespace TankGame
                     switch (cp)
                     {
                         case 6:
-                            w.console.play(12);
+                            w.console.play(ConsoleCore.S_TONE_GOOD);
                             w.console.crazyFadeToBlack();
                             w.fadefrom = true;
                             // The third argument marks the battle as a skirmish, which skips
@@ -159,7 +160,7 @@ namespace TankGame
                             PlayerProfile.loadPlayerProfile("Enemy");
                             break;
                         case 7:
-                            w.console.play(13);
+                            w.console.play(ConsoleCore.S_TONE_BAD);
                             done = true;
                             break;
                     }

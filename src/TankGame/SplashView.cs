@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UIEngine;
 using EntityEngine;
+using ConsoleEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Math = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math;
 
@@ -34,7 +35,7 @@ namespace TankGame
 			// Fires once, one frame before the slide finishes (frame 29 of 30), since tankCount
 			// stops at 30.
 			if(tankCount == (int)(tankMax-1))
-			w.console.play (18);
+			w.console.play (ConsoleCore.S_STP);
 			
 			Entity.updateAll (w.inert, w);
 			// Entities spawned during updateAll are queued and merged afterwards so the list is
@@ -53,7 +54,7 @@ namespace TankGame
 			
 			if (mode == 0) { // splash mode
 				if (select) {
-					w.console.play (12);
+					w.console.play (ConsoleCore.S_TONE_GOOD);
 					w.console.fadeToBlack ();
 					// Set here and cleared in draw, so the fade back in starts on the next drawn
 					// frame.
@@ -77,20 +78,20 @@ namespace TankGame
 					switch(menuPointer)
 					{
 					case 0:
-						w.console.play(12);
+						w.console.play(ConsoleCore.S_TONE_GOOD);
 						w.handle(101,-1,w);
 						break;
 					case 1:
 						
-						w.console.play(12);
+						w.console.play(ConsoleCore.S_TONE_GOOD);
 						UIContainer.getContainer().push(new YesNoView(w,"New Game?",102));
 						break;
 					case 2:
-						w.console.play(12);
+						w.console.play(ConsoleCore.S_TONE_GOOD);
 						UIContainer.getContainer().push(new SkirmishView(w));
 						break;
 					case 3:
-						w.console.play(12);
+						w.console.play(ConsoleCore.S_TONE_GOOD);
 						UIContainer.getContainer().push(new OptionsView(w));
 						break;
 					}

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using EntityEngine;
+using ConsoleEngine;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 namespace UIEngine
@@ -121,7 +122,7 @@ namespace UIEngine
             // Cross advances only after the page is fully shown. Start advances at any time.
             if ((Input2.GamePad0.Cross.Press && showing >= len) || Input2.GamePad0.Start.Press)
             {
-                w.console.play(8);
+                w.console.play(ConsoleCore.S_TONE_A);
                 if (nextPage(w))
                 {            
                     if (command != -1)

@@ -252,13 +252,13 @@ namespace UIEngine
             else
             {
                 if (counter == appearTime / 5)
-                    w.console.playOnce(16);
+                    w.console.playOnce(ConsoleCore.S_MSG);
                 if (counter < appearTime) counter++;
                 if (Input2.GamePad0.Cross.Press)
                 {
                     if (showing >= len)
                     {
-                        w.console.play(8);
+                        w.console.play(ConsoleCore.S_TONE_A);
                         if (nextPage(w))
                         {
                             done = true;
