@@ -163,7 +163,7 @@ namespace TankGame
                 w.plates.rawdraw(0, -16, 11, w.console, 0, 0, 20, 20); //combat computer
                 w.plates.rawdraw(0, -16, 12, w.console, 0, 0, 20, 20); //combat player
 
-                w.console.drawSprite(playerBetShim, cardin, PLAY_PLAYER_FOLD_CALL, 1);
+                w.console.drawSprite(playerBetShim, cardin, 14, 1);
                 w.console.drawSprite(playerBetShim, cardin + 32, 14, 2);
 
                 w.drawChipPool(false, false, false, playerMaxBet, 192, 192);
@@ -467,9 +467,9 @@ namespace TankGame
             {
                 tiley = 3;
             }
-            w.console.drawSprite(xp, yp, 20 + tiley, PLAY_FOLDED);
-            w.console.drawSprite(xp + 32, yp, 21 + tiley, PLAY_FOLDED);
-            w.console.drawSprite(xp + 64, yp, 22 + tiley, PLAY_FOLDED);
+            w.console.drawSprite(xp, yp, 20 + tiley, 13);
+            w.console.drawSprite(xp + 32, yp, 21 + tiley, 13);
+            w.console.drawSprite(xp + 64, yp, 22 + tiley, 13);
         }
 
         private void drawWin(int xp, int yp, World w)

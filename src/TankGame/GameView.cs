@@ -740,7 +740,7 @@ namespace TankGame
 			if (UIContainer.getContainer ().isOnTop (this)) {
 				w.console.drawSprite (0, 0, w.console.width, w.console.height, 0, 31, false, false);
 			} else {
-				w.console.drawSprite (0, 0, w.console.width, w.console.height, 0, countDownTime, false, false);
+				w.console.drawSprite (0, 0, w.console.width, w.console.height, 0, 30, false, false);
 			}
 
 			// This only scrolls when the cursor tile would leave the screen, and then just far
@@ -792,16 +792,16 @@ namespace TankGame
 					// pull back the team symbol a bit
 					w.console.drawSprite (w.cursor_x * 32, w.cursor_y * 32, 5, 31);
 					if (selected.type == 2) {
-						w.console.drawSprite ((w.cursor_x - 2) * 32, w.cursor_y * 32, 5, countDownTime);
-						w.console.drawSprite ((w.cursor_x + 2) * 32, w.cursor_y * 32, 5, countDownTime);
-						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 2) * 32, 5, countDownTime);
-						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 2) * 32, 5, countDownTime);
+						w.console.drawSprite ((w.cursor_x - 2) * 32, w.cursor_y * 32, 5, 30);
+						w.console.drawSprite ((w.cursor_x + 2) * 32, w.cursor_y * 32, 5, 30);
+						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 2) * 32, 5, 30);
+						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 2) * 32, 5, 30);
 					}
 					if (selected.type == 4) {
-						w.console.drawSprite ((w.cursor_x - 1) * 32, w.cursor_y * 32, 5, countDownTime);
-						w.console.drawSprite ((w.cursor_x + 1) * 32, w.cursor_y * 32, 5, countDownTime);
-						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 1) * 32, 5, countDownTime);
-						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 1) * 32, 5, countDownTime);
+						w.console.drawSprite ((w.cursor_x - 1) * 32, w.cursor_y * 32, 5, 30);
+						w.console.drawSprite ((w.cursor_x + 1) * 32, w.cursor_y * 32, 5, 30);
+						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 1) * 32, 5, 30);
+						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 1) * 32, 5, 30);
 					}
 				} else
 					w.console.drawSprite (w.cursor_x * 32, w.cursor_y * 32, 1, 31);
@@ -829,7 +829,7 @@ namespace TankGame
 			}
 
 			if (!skirmish && MapView.missions [w.levelNumber].missionType == 2)
-				w.console.drawSprite (spawn_x * 32, spawn_y * 32, 4, countDownTime);
+				w.console.drawSprite (spawn_x * 32, spawn_y * 32, 4, 30);
 
 			Entity.drawAll (tanks, w);
 
