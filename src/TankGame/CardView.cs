@@ -530,12 +530,12 @@ namespace TankGame
                     deal(playerHand);
                     deal(computerHand);
 
-                    // Effect 6 on the computer's tank skips the background search. The computer
+                    // Rush on the computer's tank skips the background search. The computer
                     // then keeps its dealt hand unchanged, because nothing marks its cards
                     // negative. In the other case the hand is given to the worker, and
                     // computerHand is set to null until the result is collected in
                     // PLAY_CARD_SWAP_COMPUTER.
-                    if ((!playerBets && gv.selected.effect != 6) || (playerBets && gv.otherTank.effect != 6))
+                    if ((!playerBets && gv.selected.effect != Tank.EFF_RUSH) || (playerBets && gv.otherTank.effect != Tank.EFF_RUSH))
                     {
                         runHandInBG(computerHand);
                         computerHand = null;
@@ -580,9 +580,9 @@ namespace TankGame
 
                         playerHand[playerCardIndex] *= -1;
                     }
-                    // Effect 6 on the player's tank ends discarding at once, on the first tick, so
+                    // Rush on the player's tank ends discarding at once, on the first tick, so
                     // no cards can be marked.
-                    if (circle || ((playerBets && gv.selected.effect == 6) || (!playerBets && gv.otherTank.effect == 6)))
+                    if (circle || ((playerBets && gv.selected.effect == Tank.EFF_RUSH) || (!playerBets && gv.otherTank.effect == Tank.EFF_RUSH)))
                     {
                         counter = 0;
                         playerCardIndex = 0;
@@ -919,28 +919,28 @@ namespace TankGame
 
             switch (ot.type)
             {
-                case 1:
-                case 3:
+                case Tank.TANK_TYPE_LIGHT:
+                case Tank.TANK_TYPE_APC:
                     cannonTank(t.txp, t.typ, chips, special, w);
                     break;
 
-                case 0:
-                    // Type 0 always applies a random effect, whatever the hand.
+                case Tank.TANK_TYPE_MCV:
+                    // The MCV always applies a random effect, whatever the hand.
                     cannonTank(t.txp, t.typ, chips, true, w);
                     break;
 
-                // Type 4 hits the target and its four orthogonal neighbours, each for the full
-                // chip count.
-                case 4:
+                // The heavy tank hits the target and its four orthogonal neighbours, each for the
+                // full chip count.
+                case Tank.TANK_TYPE_HEAVY:
                     cannonTank(t.txp, t.typ, chips, special, w);
                     cannonTank(t.txp - 1, t.typ, chips, special, w);
                     cannonTank(t.txp + 1, t.typ, chips, special, w);
                     cannonTank(t.txp, t.typ - 1, chips, special, w);
                     cannonTank(t.txp, t.typ + 1, chips, special, w);
                     break;
-                case 2:
-                    // Type 2 fires five rockets: one at the target and one at each point two tiles
-                    // away. They are staggered by delay values from 0 to 400.
+                case Tank.TANK_TYPE_ROCKET:
+                    // The rocket tank fires five rockets: one at the target and one at each point two
+                    // tiles away. They are staggered by delay values from 0 to 400.
                     missileTank(t.txp, t.typ, chips, 0, special, w);
                     missileTank(t.txp + 2, t.typ, chips, 100, special, w);
                     missileTank(t.txp, t.typ - 2, chips, 200, special, w);
@@ -964,7 +964,7 @@ namespace TankGame
             {
                 if (special)
                 {
-                    // Next(7) picks an effect index from 0 to 6, which includes the effect 6
+                    // Next(7) picks an effect index from 0 to 6, which includes Rush,
                     // checked in the swap states.
                     tankToShoot.effect = w.r.Next(7);
                     w.words(tankToShoot.x, tankToShoot.y, Tank.effects[tankToShoot.effect, 0], w.toBeAddedToInert);

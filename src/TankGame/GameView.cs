@@ -360,22 +360,22 @@ namespace TankGame
 
 						// Pressing the direction the tank already faces pans the view by one tile
 						// instead of turning it.
-						if (mup && selected.direction == 3)
+						if (mup && selected.direction == Tank.UP)
 							osy -= 32;
-						else if (mdown && selected.direction == 2)
+						else if (mdown && selected.direction == Tank.DOWN)
 							osy += 32;
-						else if (mleft && selected.direction == 0)
+						else if (mleft && selected.direction == Tank.LEFT)
 							osx -= 32;
-						else if (mright && selected.direction == 1)
+						else if (mright && selected.direction == Tank.RIGHT)
 							osx += 32;
 						else if (mup)
-							selected.setDirection (3);
+							selected.setDirection (Tank.UP);
 						else if (mdown)
-							selected.setDirection (2);
+							selected.setDirection (Tank.DOWN);
 						else if (mleft)
-							selected.setDirection (0);
+							selected.setDirection (Tank.LEFT);
 						else if (mright)
-							selected.setDirection (1);
+							selected.setDirection (Tank.RIGHT);
 						if (mup || mdown || mleft || mright)
 							w.console.happy ();
 						// 640 is 20 tiles × 32 px. The offset is clamped so the view never goes
@@ -395,9 +395,9 @@ namespace TankGame
 						} else if (circle) {
 							w.console.play (ConsoleCore.S_TONE_BAD);
 							// Undoing a move restores last_x and last_y and the saved PathFinder.
-							// This is refused when effect is 1, because endTurn keeps such tanks
+							// This is refused for a stunned tank, because endTurn keeps such tanks
 							// as already moved.
-							if (selected.effect != 1) {
+							if (selected.effect != Tank.EFF_STUN) {
 								selected.moved = false;
 								pf = pflast;
 								setTankPosition (selected.last_x, selected.last_y, w, selected);
@@ -427,15 +427,15 @@ namespace TankGame
 							int ry = selected.typ - otherTank.typ;
 							myChips = getMinBet (rx, ry, otherTank.direction);
 							// The attacker's bet is the facing-based minimum, capped by the chips
-							// it holds. The defender may match up to 2. An effect of 4 on either
+							// it holds. The defender may match up to 2. Rage on either
 							// side lifts that side's cap to all its chips.
 							if (myChips > selected.chips)
 								myChips = selected.chips;
 							if (opponentMaxChips > otherTank.chips)
 								opponentMaxChips = otherTank.chips;
-							if (otherTank.effect == 4)
+							if (otherTank.effect == Tank.EFF_RAGE)
 								opponentMaxChips = otherTank.chips;
-							if (selected.effect == 4)
+							if (selected.effect == Tank.EFF_RAGE)
 								myChips = selected.chips;
 							// fired is set before CardView resolves, so leaving the card view
 							// cannot give a second attack.
@@ -477,7 +477,7 @@ namespace TankGame
 								PathFinder other = new PathFinder (w.level, to, battleGrid, true);
 								for (int j = 0; j < 400; j++) { // j is the potential move
 									if (pf.pathIsPossible (j % 20, j / 20)) {
-										if (selected.type == 0) {
+										if (selected.type == Tank.TANK_TYPE_MCV) {
 											possibilities [j] += other.steps [j % 20, j / 20] / 5;
 										} else {
 											possibilities [j] -= other.steps [j % 20, j / 20] / 5;
@@ -602,9 +602,9 @@ namespace TankGame
 								myChips = otherTank.chips;
 							if (opponentMaxChips > selected.chips)
 								opponentMaxChips = selected.chips;
-							if (otherTank.effect == 4)
+							if (otherTank.effect == Tank.EFF_RAGE)
 								myChips = otherTank.chips;
-							if (selected.effect == 4)
+							if (selected.effect == Tank.EFF_RAGE)
 								opponentMaxChips = selected.chips;
 							focus (w.cursor_x, w.cursor_y, w);
 							w.console.play (ConsoleCore.S_TONE_GOOD);
@@ -677,18 +677,18 @@ namespace TankGame
 			// Scores how exposed a target facing `direction` is to an attacker offset by (rx, ry).
 			// It returns 2 inside the cone the target faces, 0 inside the opposite cone and 1 at
 			// the sides. Exact diagonals (|rx| == |ry|) fail the strict comparisons, so they score
-			// 1. For example, direction 3 with rx = 0 and ry = -2 passes the first test and
+			// 1. For example, UP with rx = 0 and ry = -2 passes the first test and
 			// returns 2. An unrecognised direction returns 0.
 			switch (direction) {
 			// The attacker is above the target (ry < 0) and within the cone |rx| < |ry|.
-			case 3: // up
+			case Tank.UP:
 				if (ry < 0 && rx > ry && rx < Math.Abs (ry))
 					return 2;
 				else if (ry > 0 && rx > -ry && rx < ry)
 					return 0;
 				else
 					return 1;
-			case 2: // down
+			case Tank.DOWN:
 				if (ry < 0 && rx > ry && rx < Math.Abs (ry))
 					return 0;
 				else if (ry > 0 && rx > -ry && rx < ry)
@@ -696,14 +696,14 @@ namespace TankGame
 				else
 					return 1;
 			// Same tests as up/down, with the roles of rx and ry swapped.
-			case 0: // left
+			case Tank.LEFT:
 				if (rx < 0 && ry > rx && ry < Math.Abs (rx))
 					return 2;
 				else if (rx > 0 && ry > -rx && ry < rx)
 					return 0;
 				else
 					return 1;
-			case 1: // right
+			case Tank.RIGHT:
 				if (rx < 0 && ry > rx && ry < Math.Abs (rx))
 					return 0;
 				else if (rx > 0 && ry > -rx && ry < rx)
@@ -772,13 +772,13 @@ namespace TankGame
 			w.level.rawdraw (0, 0, 1, w.console, 0, 0, 20, 20);
 			// draw tank orientation brakets
 			if (selected != null && selected.moved && !selected.turned && !block) {
-				if (selected.direction == 3)
+				if (selected.direction == Tank.UP)
 					w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 1) * 32, 5, 31);
-				if (selected.direction == 2)
+				if (selected.direction == Tank.DOWN)
 					w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 1) * 32, 5, 31);
-				if (selected.direction == 0)
+				if (selected.direction == Tank.LEFT)
 					w.console.drawSprite ((w.cursor_x - 1) * 32, w.cursor_y * 32, 5, 31);
-				if (selected.direction == 1)
+				if (selected.direction == Tank.RIGHT)
 					w.console.drawSprite ((w.cursor_x + 1) * 32, w.cursor_y * 32, 5, 31);
 			}
 			if (pf != null) {
@@ -791,13 +791,13 @@ namespace TankGame
 				if (selected != null && selected.moved && selected.turned && !block) {
 					// pull back the team symbol a bit
 					w.console.drawSprite (w.cursor_x * 32, w.cursor_y * 32, 5, 31);
-					if (selected.type == 2) {
+					if (selected.type == Tank.TANK_TYPE_ROCKET) {
 						w.console.drawSprite ((w.cursor_x - 2) * 32, w.cursor_y * 32, 5, 30);
 						w.console.drawSprite ((w.cursor_x + 2) * 32, w.cursor_y * 32, 5, 30);
 						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 2) * 32, 5, 30);
 						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y + 2) * 32, 5, 30);
 					}
-					if (selected.type == 4) {
+					if (selected.type == Tank.TANK_TYPE_HEAVY) {
 						w.console.drawSprite ((w.cursor_x - 1) * 32, w.cursor_y * 32, 5, 30);
 						w.console.drawSprite ((w.cursor_x + 1) * 32, w.cursor_y * 32, 5, 30);
 						w.console.drawSprite (w.cursor_x * 32, (w.cursor_y - 1) * 32, 5, 30);
@@ -1038,13 +1038,13 @@ namespace TankGame
 				t.fired = false;
 				// Effects are reapplied after the per-turn flags are reset, so an affected tank
 				// starts its turn already marked as having done that action.
-				if (t.effect == 1)
+				if (t.effect == Tank.EFF_STUN)
 					t.moved = true;
-				if (t.effect == 2)
+				if (t.effect == Tank.EFF_BURN)
 					burnTanks.Add (t);
-				if (t.effect == 3)
+				if (t.effect == Tank.EFF_LOCK)
 					t.fired = true;
-				if (t.effect == 5)
+				if (t.effect == Tank.EFF_SPIN)
 					t.turned = true;
 			}
 			pf = null;
@@ -1060,7 +1060,7 @@ namespace TankGame
 			// flag set, so it cannot act this turn.
 			if (activeSide == 1 && !skirmish && MapView.missions [w.levelNumber].missionType == 2)
 				if (battleGrid [spawn_x, spawn_y] == null) {
-					Tank t = new Tank (1, 3);
+					Tank t = new Tank (1, Tank.TANK_TYPE_APC);
 					t.moved = true;
 					t.fired = true;
 					t.turned = true;
@@ -1110,7 +1110,7 @@ namespace TankGame
 				if (t != null) {
 					if (t.side == 0) {
 						hasOwn = true;
-						if (t.type == 0)
+						if (t.type == Tank.TANK_TYPE_MCV)
 							hasBase = true;
 					}
 				}
@@ -1130,7 +1130,7 @@ namespace TankGame
 				if (t != null) {
 					if (t.side == 1) {
 						hasOwn = true;
-						if (t.type == 0)
+						if (t.type == Tank.TANK_TYPE_MCV)
 							hasBase = true;
 					}
 				}

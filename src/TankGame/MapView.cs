@@ -80,7 +80,7 @@ namespace TankGame
 			// On later runs the boat is already landed, so the slide-in is skipped.
 			if (!TankStorage.getStorage().firstRun) {boatCounter = 0;}
 			w.map = TiledMax.Map.Open("/Application/Resources/world_30.tmx");
-			player = new Tank(0, 0);
+			player = new Tank(0, Tank.TANK_TYPE_MCV);
 			player.txp = TankStorage.getStorage().getMapX();
 			player.typ = TankStorage.getStorage().getMapY();
 			player.addBehaviour(new TileTrackBehaviour());
@@ -463,22 +463,22 @@ namespace TankGame
 				if (up && wo.map.getTileId(sel.txp, sel.typ - 1, 2) == 0) 
 				{
 					sel.typ--;
-					sel.setDirection(3);
+					sel.setDirection(Tank.UP);
 				}
 				else if (down && wo.map.getTileId(sel.txp, sel.typ + 1, 2) == 0) 
 				{
 					sel.typ++;
-					sel.setDirection(2);
+					sel.setDirection(Tank.DOWN);
 				}
 				else if (left && wo.map.getTileId(sel.txp - 1, sel.typ, 2) == 0) 
 				{
 					sel.txp--;
-					sel.setDirection(0);
+					sel.setDirection(Tank.LEFT);
 				}
 				else if (right && wo.map.getTileId(sel.txp + 1, sel.typ, 2) == 0) 
 				{
 					sel.txp++;
-					sel.setDirection(1);
+					sel.setDirection(Tank.RIGHT);
 				}
 
 				// Position is stored in memory every centred frame; it reaches the file only when

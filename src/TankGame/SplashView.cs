@@ -115,7 +115,7 @@ namespace TankGame
 						t = new Tank (1, w.r.Next (4));
 						t.x = w.console.width + 64;
 						t.y = 224;
-						t.setDirection (0);
+						t.setDirection (Tank.LEFT);
 						t.xv = -3;
 					}
 					t.addBehaviour (new VelocityBehaviour (false));

@@ -28,7 +28,7 @@ namespace TankGame
 			e.frame ++;
 			if(e.frame/10 > e.frameMax)
 				e.frame = 0;
-			if(((Tank)e).direction == 0 || ((Tank)e).direction == 1){
+			if(((Tank)e).direction == Tank.LEFT || ((Tank)e).direction == Tank.RIGHT){
 				// The shadow sprite for horizontal facings sits lower and further left than for
 				// vertical ones.
 				w.console.drawSprite(x-4, y + 8, 0, 23, e.faceLeft, e.yflip);
