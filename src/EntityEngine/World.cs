@@ -223,11 +223,11 @@ namespace EntityEngine
                     if (val == 0) UIContainer.getContainer().push(new TextBox("This is a 'Ground War'!\nDestroy all enemy tanks to win the battle.\nThis battle will be lost if all our own tanks are destroyed.", "Command", true, w));
                     if (val < 5)
                     {
-                        if (MapView.missions[val].missionType == 1)
+                        if (MapView.missions[val].missionType == MapView.MISSION_TYPE_MCV)
                         {
                             UIContainer.getContainer().push(new TextBox("This is a 'Command Battle'!\nDestroy the enemy 'Mobile Command Vehicle' to win the battle.\nThis battle will be lost if our own MCV is destroyed.", "Command", true, w));
                         }
-                        if (MapView.missions[val].missionType == 2)
+                        if (MapView.missions[val].missionType == MapView.MISSION_TYPE_DEFEND)
                         {
                             UIContainer.getContainer().push(new TextBox("This is a 'Defense Mission'!\nThe enemy will receive reinforcements every turn.\nSurvive for five turns to win the battle.", "Command", true, w));
                         }

@@ -723,18 +723,18 @@ namespace TankGame
                         // asked again next tick.
                         switch (PlayerProfile.getActiveProfile().getAction(rank))
                         {
-                            case 0:
+                            case PlayerProfile.ACTION_FOLD:
                                 payout = computerMinBet;
                                 playPosition = PLAY_COMPUTER_FOLDS;
                                 gv.tickerQueue(PlayerProfile.getActiveProfile().getName() + " folds.", w);
                                 break;
-                            case 1:
+                            case PlayerProfile.ACTION_CALL:
                                 computerBet = System.Math.Max(playerMinBet, computerMinBet);
                                 computerBet = System.Math.Min(computerMaxBet, computerBet);
                                 playPosition = PLAY_PLAYER_FOLD_CALL;
                                 gv.tickerQueue(PlayerProfile.getActiveProfile().getName() + " calls.", w);
                                 break;
-                            case 2:
+                            case PlayerProfile.ACTION_BET:
                                 computerBet = System.Math.Max(playerMinBet, computerMinBet);
                                 computerBet = System.Math.Min(computerMaxBet, computerBet);
                                 // The raise is sized by the profile from the player's remaining
@@ -778,13 +778,13 @@ namespace TankGame
                         int rank = EVA.hand_rank(eva);
                         switch (PlayerProfile.getActiveProfile().getAction(rank))
                         {
-                            case 0:
+                            case PlayerProfile.ACTION_FOLD:
                                 payout = computerMinBet;
                                 playPosition = PLAY_COMPUTER_FOLDS;
                                 gv.tickerQueue(PlayerProfile.getActiveProfile().getName() + " folds.", w);
                                 break;
-                            case 1:
-                            case 2:
+                            case PlayerProfile.ACTION_CALL:
+                            case PlayerProfile.ACTION_BET:
                                 // The computer matches the player's bet only if the player's
                                 // minimum already covers the computer's blind. Otherwise
                                 // computerBet and payout keep their earlier values.

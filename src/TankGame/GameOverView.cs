@@ -49,7 +49,7 @@ namespace TankGame
                 // Rank starts at 7. It loses 1 if more hands were lost than won, 1 per vehicle
                 // lost, and 1 per 5 turns. For example, 12 turns, 1 loss and a losing hand record
                 // give 7 - 1 - 1 - 2 = 3.
-                int rank = 7;
+                int rank = TankStorage.RANK_SSS;
                 if (gv.handsWon < gv.handsLost)
                     rank--;
 
@@ -127,7 +127,7 @@ namespace TankGame
                     }
                     else if (w.levelNumber == 30)
                     {
-                        UIContainer.getContainer().push(new PresidentView("Good afternoon...\n...\nAs you know the liberation of the enemy state was a success...\nThe search for weapons of mass destruction is ongoing and we are confident that they will be found.\n...\nThat is all for today...\nI'm afraid there is no time for questions...", w, 101));
+                        UIContainer.getContainer().push(new PresidentView("Good afternoon...\n...\nAs you know the liberation of the enemy state was a success...\nThe search for weapons of mass destruction is ongoing and we are confident that they will be found.\n...\nThat is all for today...\nI'm afraid there is no time for questions...", w, World.CMD_LOAD_MAP));
                     }
                     else
                     {

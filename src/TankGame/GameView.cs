@@ -106,7 +106,7 @@ namespace TankGame
 			showTurnSign ();
 
 			// This is set after the map objects are placed.
-			mcvBattle = MapView.missions [w.levelNumber].missionType == 1;
+			mcvBattle = MapView.missions [w.levelNumber].missionType == MapView.MISSION_TYPE_MCV;
 			w.console.playBattleMusic (level % 4);
 		}
 
@@ -828,7 +828,7 @@ namespace TankGame
 				}
 			}
 
-			if (!skirmish && MapView.missions [w.levelNumber].missionType == 2)
+			if (!skirmish && MapView.missions [w.levelNumber].missionType == MapView.MISSION_TYPE_DEFEND)
 				w.console.drawSprite (spawn_x * 32, spawn_y * 32, 4, 30);
 
 			Entity.drawAll (tanks, w);
@@ -875,7 +875,7 @@ namespace TankGame
 						w.drawString ((w.console.width - w.measureString (target)) / 2 - 64 - 16, 6, target);
 					}
 
-				} else if (!skirmish && MapView.missions [w.levelNumber].missionType == 2) {
+				} else if (!skirmish && MapView.missions [w.levelNumber].missionType == MapView.MISSION_TYPE_DEFEND) {
 					if (w.cursor_y * 32 + trans < 96) {
 						w.plates.rawdraw (16, -16, 33, w.console, 0, 7, 20, 9);
 						string turnsLeft = (5 - turnsTaken) + " Turns Left";
@@ -1058,7 +1058,7 @@ namespace TankGame
 
 			// Reinforcement happens only if the spawn tile is empty. The new tank has every action
 			// flag set, so it cannot act this turn.
-			if (activeSide == 1 && !skirmish && MapView.missions [w.levelNumber].missionType == 2)
+			if (activeSide == 1 && !skirmish && MapView.missions [w.levelNumber].missionType == MapView.MISSION_TYPE_DEFEND)
 				if (battleGrid [spawn_x, spawn_y] == null) {
 					Tank t = new Tank (1, Tank.TANK_TYPE_APC);
 					t.moved = true;
@@ -1137,8 +1137,8 @@ namespace TankGame
 			}
 			if (!hasBase && mcvBattle)
 				return true; // Can't win if they don't have their base...
-			// Surviving more than 4 full rounds in mission type 2 counts as a win.
-			if (!skirmish && turnsTaken > 4 && MapView.missions [w.levelNumber].missionType == 2)
+			// Surviving more than 4 full rounds of a defence mission counts as a win.
+			if (!skirmish && turnsTaken > 4 && MapView.missions [w.levelNumber].missionType == MapView.MISSION_TYPE_DEFEND)
 				return true; // must have escaped...
 			return !hasOwn;
 		}

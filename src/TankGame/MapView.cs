@@ -145,8 +145,8 @@ namespace TankGame
 
 				if (circle || start)
 				{
-					// Quit confirmation; the 103 passed along identifies this prompt to YesNoView.
-					UIContainer.getContainer().push(new YesNoView(w, "Quit?", 103));
+					// Quit confirmation; on Yes, YesNoView sends World.CMD_MENU.
+					UIContainer.getContainer().push(new YesNoView(w, "Quit?", World.CMD_MENU));
 					w.messageShow(null, null);
 					return true;
 				}
@@ -254,7 +254,7 @@ namespace TankGame
 							// can start that mission.
 							if (TankStorage.getStorage().getOverworldCash() >= getCost(mission))
 							{
-								UIContainer.getContainer().push(new TextBox(missions[mission].message, missions[mission].person, w, 100, mission));
+								UIContainer.getContainer().push(new TextBox(missions[mission].message, missions[mission].person, w, World.CMD_LOAD_LEVEL, mission));
 							}
 							else
 							{

@@ -94,15 +94,15 @@ namespace TankGame
                             w.gv.endTurn(w);
                             break;
                         case 2:
-                            // The escape prompt passes command 103 for skirmish and 101 for a
+                            // The escape prompt passes CMD_MENU for skirmish and CMD_LOAD_MAP for a
                             // campaign. Each command is handled by World.handle.
                             if (gv.skirmish)
                             {
-                                UIEngine.UIContainer.getContainer().push(new YesNoView(w, "Escape?", 103));
+                                UIEngine.UIContainer.getContainer().push(new YesNoView(w, "Escape?", World.CMD_MENU));
                             }
                             else
                             {
-                                UIEngine.UIContainer.getContainer().push(new YesNoView(w, "Escape?", 101));
+                                UIEngine.UIContainer.getContainer().push(new YesNoView(w, "Escape?", World.CMD_LOAD_MAP));
                             }
                             
                             break;

@@ -79,12 +79,12 @@ namespace TankGame
 					{
 					case 0:
 						w.console.play(ConsoleCore.S_TONE_GOOD);
-						w.handle(101,-1,w);
+						w.handle(World.CMD_LOAD_MAP,-1,w);
 						break;
 					case 1:
 						
 						w.console.play(ConsoleCore.S_TONE_GOOD);
-						UIContainer.getContainer().push(new YesNoView(w,"New Game?",102));
+						UIContainer.getContainer().push(new YesNoView(w,"New Game?",World.CMD_NEW_GAME));
 						break;
 					case 2:
 						w.console.play(ConsoleCore.S_TONE_GOOD);

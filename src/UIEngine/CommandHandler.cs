@@ -3,7 +3,8 @@ using EntityEngine;
 namespace UIEngine
 {
     /// <summary>
-    /// Receives numeric commands from dialogs and text views, such as 101 and 103.
+    /// Receives numeric commands from dialogs and text views, such as World.CMD_LOAD_MAP
+    /// and World.CMD_MENU.
     /// </summary>
     public interface CommandHandler
     {
