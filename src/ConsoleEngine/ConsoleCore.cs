@@ -375,7 +375,7 @@ namespace ConsoleEngine
 		private void artBackground(TextureInfo art){
 			// Scales the art to fill the screen width while keeping its aspect ratio; the height
 			// may spill past or fall short of the screen.
-			float ratio = (float)screen_width/(float)art.Texture.Width;
+			float ratio = (float)screen_width/art.Texture.Width;
         	SpriteUV backdrop = new SpriteUV(art);
             backdrop.Position = new Vector2(0.0f, 0.0f);
 			backdrop.Scale = new Vector2(art.Texture.Width*ratio, art.Texture.Height*ratio);

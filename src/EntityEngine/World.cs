@@ -553,7 +553,7 @@ namespace EntityEngine
             {
                 if (fr < frm) fr++;
                 int y = (int)Math.Lerp(0 - 32, 0, fr / frm);
-                plates.rawdraw(0, y, (int)25, console, 0, 0, 20, 4);
+                plates.rawdraw(0, y, 25, console, 0, 0, 20, 4);
                 drawString(296, y + 4, tickerString);
                 if (frames % 3 == 0)
                 {
@@ -568,7 +568,7 @@ namespace EntityEngine
                 {
                     fr--;
                     int y = (int)Math.Lerp(0 - 32, 0, fr / frm);
-                    plates.rawdraw(0, y, (int)25, console, 0, 0, 20, 4);
+                    plates.rawdraw(0, y, 25, console, 0, 0, 20, 4);
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace PSMSpriter{
 						// When the target key's time is earlier than this one (wrap-around), the
 						// span runs to the animation length. For example, time 800, target 0,
 						// length 1000 and time_ms 900 give progress 0.5.
-						float progress = ((float)time_ms-(float)time)/(float)(((tweenTo.time<time)?length:tweenTo.time)-time);
+						float progress = ((float)time_ms-time)/(((tweenTo.time<time)?length:tweenTo.time)-time);
 						ox = Math.Lerp(obj.x,tt.x,progress);
 						oy = Math.Lerp(obj.y,tt.y,progress);
 						oscale_x = Math.Lerp(obj.scale_x,tt.scale_x,progress);
@@ -136,7 +136,7 @@ namespace PSMSpriter{
 					}
 					memteo = folders[obj.folder][obj.file].texture;
 					SpriteUV sprite = new SpriteUV(memteo);
-					sprite.Quad.S = new Vector2((float)memteo.Texture.Width,(float)memteo.Texture.Height);
+					sprite.Quad.S = new Vector2(memteo.Texture.Width,memteo.Texture.Height);
 					sprite.Position = new Vector2((ox*scale)+x,(oy*scale)+y);
 					sprite.CenterSprite (new Vector2(orotx,oroty));
 					sprite.Pivot = new Vector2(orotx,oroty);
@@ -216,15 +216,15 @@ namespace PSMSpriter{
 								if(tag.Name.Equals("object")){
 									int folder = int.Parse(tag.Attributes["folder"].Value);
 									int file = int.Parse(tag.Attributes["file"].Value);
-									float x = (tag.Attributes["x"]==null) ? 0 : (float)float.Parse(tag.Attributes["x"].Value);
-									float y = (tag.Attributes["y"]==null) ? 0 : (float)float.Parse(tag.Attributes["y"].Value);
-									float scale_x = (tag.Attributes["scale_x"]==null) ? 1 : (float)float.Parse(tag.Attributes["scale_x"].Value);
-									float scale_y = (tag.Attributes["scale_y"]==null) ? 1 : (float)float.Parse(tag.Attributes["scale_y"].Value);
-									float angle = (tag.Attributes["angle"]==null) ? 0 : (float)float.Parse(tag.Attributes["angle"].Value);
-									float pivot_x = (tag.Attributes["pivot_x"]==null) ? 0 : (float)float.Parse(tag.Attributes["pivot_x"].Value);
+									float x = (tag.Attributes["x"]==null) ? 0 : float.Parse(tag.Attributes["x"].Value);
+									float y = (tag.Attributes["y"]==null) ? 0 : float.Parse(tag.Attributes["y"].Value);
+									float scale_x = (tag.Attributes["scale_x"]==null) ? 1 : float.Parse(tag.Attributes["scale_x"].Value);
+									float scale_y = (tag.Attributes["scale_y"]==null) ? 1 : float.Parse(tag.Attributes["scale_y"].Value);
+									float angle = (tag.Attributes["angle"]==null) ? 0 : float.Parse(tag.Attributes["angle"].Value);
+									float pivot_x = (tag.Attributes["pivot_x"]==null) ? 0 : float.Parse(tag.Attributes["pivot_x"].Value);
 									// Defaults follow the format: scale 1, pivot at (0,1), the
 									// other values 0.
-									float pivot_y = (tag.Attributes["pivot_y"]==null) ? 1 : (float)float.Parse(tag.Attributes["pivot_y"].Value);
+									float pivot_y = (tag.Attributes["pivot_y"]==null) ? 1 : float.Parse(tag.Attributes["pivot_y"].Value);
 									PSMSpriterModel.debug(">    adding obj");
 									k.addObject(new PSMSpriterObject(folder,file,x,y,angle,scale_x,scale_y,pivot_x,pivot_y));
 								}
@@ -255,13 +255,13 @@ namespace PSMSpriter{
 									} else {
 										int file = int.Parse(tag.Attributes["file"].Value);
 										int folder = int.Parse(tag.Attributes["folder"].Value);
-										float x = (tag.Attributes["x"]==null) ? 0 : (float)float.Parse(tag.Attributes["x"].Value);
-										float y = (tag.Attributes["y"]==null) ? 0 : (float)float.Parse(tag.Attributes["y"].Value);
-										float scale_x = (tag.Attributes["scale_x"]==null) ? 1 : (float)float.Parse(tag.Attributes["scale_x"].Value);
-										float scale_y = (tag.Attributes["scale_y"]==null) ? 1 : (float)float.Parse(tag.Attributes["scale_y"].Value);
-										float angle = (tag.Attributes["angle"]==null) ? 0 : (float)float.Parse(tag.Attributes["angle"].Value);
-										float pivot_x = (tag.Attributes["pivot_x"]==null) ? 0 : (float)float.Parse(tag.Attributes["pivot_x"].Value);
-										float pivot_y = (tag.Attributes["pivot_y"]==null) ? 1 : (float)float.Parse(tag.Attributes["pivot_y"].Value);
+										float x = (tag.Attributes["x"]==null) ? 0 : float.Parse(tag.Attributes["x"].Value);
+										float y = (tag.Attributes["y"]==null) ? 0 : float.Parse(tag.Attributes["y"].Value);
+										float scale_x = (tag.Attributes["scale_x"]==null) ? 1 : float.Parse(tag.Attributes["scale_x"].Value);
+										float scale_y = (tag.Attributes["scale_y"]==null) ? 1 : float.Parse(tag.Attributes["scale_y"].Value);
+										float angle = (tag.Attributes["angle"]==null) ? 0 : float.Parse(tag.Attributes["angle"].Value);
+										float pivot_x = (tag.Attributes["pivot_x"]==null) ? 0 : float.Parse(tag.Attributes["pivot_x"].Value);
+										float pivot_y = (tag.Attributes["pivot_y"]==null) ? 1 : float.Parse(tag.Attributes["pivot_y"].Value);
 										PSMSpriterModel.debug("*    adding obj");
 										k.addObject(new PSMSpriterObject(folder,file,x,y,angle,scale_x,scale_y,pivot_x,pivot_y));
 									}

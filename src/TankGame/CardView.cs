@@ -24,9 +24,9 @@ namespace TankGame
         private static volatile int[] statHand;
 
         private const int spd = 10;
-        private const float spdf = (float)spd;
+        private const float spdf = spd;
         private const int fspd = 5;
-        private const float fspdf = (float)fspd;
+        private const float fspdf = fspd;
         private const float appearTime = 10f;
 
         /// <summary>
@@ -194,8 +194,8 @@ namespace TankGame
                         // counter / appearTime runs from 0 to 1 over 10 ticks. The side plates
                         // slide in from half the screen width, and the top plate drops from -256
                         // to -16.
-                        int leftRight = (int)Math.Lerp((float)(w.console.width / 2), 0, (float)counter / appearTime);
-                        int topBottom = (int)Math.Lerp(-256f, -16, (float)counter / appearTime);
+                        int leftRight = (int)Math.Lerp(w.console.width / 2, 0, counter / appearTime);
+                        int topBottom = (int)Math.Lerp(-256f, -16, counter / appearTime);
 
                         w.plates.rawdraw(0, topBottom, 10, w.console, 0, 0, 20, 20);
                         w.plates.rawdraw(-leftRight, -16, 11, w.console, 0, 0, 20, 20);
@@ -397,8 +397,8 @@ namespace TankGame
                     break;
                 case PLAY_LEAVE:
                     {
-                        int leftRight = (int)Math.Lerp(0, (float)(w.console.width / 2), (float)counter / appearTime);
-                        int topBottom = (int)Math.Lerp((float)-16, -256f, (float)counter / appearTime);
+                        int leftRight = (int)Math.Lerp(0, w.console.width / 2, counter / appearTime);
+                        int topBottom = (int)Math.Lerp(-16, -256f, counter / appearTime);
 
                         w.plates.rawdraw(0, topBottom, 10, w.console, 0, 0, 20, 20);
                         w.plates.rawdraw(-leftRight, -16, 11, w.console, 0, 0, 20, 20);
