@@ -273,7 +273,7 @@ namespace ConsoleEngine
 
 
 		public void frameEnd(){
-			// The argument is milliseconds per frame despite its name: 40 ms is about 25 frames
+			// The argument is milliseconds per frame: 40 ms is about 25 frames
 			// per second.
 			frameEnd(40);
 		}
@@ -306,14 +306,14 @@ namespace ConsoleEngine
 		}
 		
 		/// <summary>
-		/// target_fps is treated as a frame length in milliseconds. A frame that takes 10 ms sleeps
-		/// 30 ms; frames that run over do not sleep.
+		/// frame_ms is the frame length in milliseconds. A frame that takes 10 ms of 40 sleeps 30 ms;
+		/// frames that run over do not sleep.
 		/// </summary>
-		public void frameEnd(int target_fps){
+		public void frameEnd(int frame_ms){
 			sw.Stop ();
 			long e = sw.ElapsedMilliseconds;
 			
-			int waitTime = (int)(target_fps-e);
+			int waitTime = (int)(frame_ms-e);
 			if(waitTime>0) System.Threading.Thread.Sleep ( waitTime );
 		}
 		

@@ -86,7 +86,7 @@ namespace PSMSpriter{
 					timelines[o.timeline].keys[o.key].draw(x,y,scale,flip_h,col,time_ms,length,tweenRef,scene,folders,timelines);
 				} else if(current_object is PSMSpriterObject){
 					PSMSpriterObject obj = (PSMSpriterObject)current_object;
-					float angle_diff = 0;
+					float oangle = 0;
 					float ox,oy,oscale_x,oscale_y,orotx,oroty;
 					if(tweenTo!=null && tweenTo.objects.Count>0){
 						// Only the first object of the target key is tweened against; a target
@@ -114,13 +114,13 @@ namespace PSMSpriter{
 						if(tt.angle-obj.angle>0 && spin==-1){
 							spin_fix_2 = true;
 						}
-						angle_diff = Math.Lerp(obj.angle,tt.angle+(spin_fix_1?360:0)-(spin_fix_2?360:0),progress);
+						oangle = Math.Lerp(obj.angle,tt.angle+(spin_fix_1?360:0)-(spin_fix_2?360:0),progress);
 					} else {
 						ox = obj.x;
 						oy = obj.y;
 						oscale_x = obj.scale_x;
 						oscale_y = obj.scale_y;
-						angle_diff = obj.angle;
+						oangle = obj.angle;
 						orotx = obj.pivot_x;
 						oroty = obj.pivot_y;
 					}
@@ -129,8 +129,8 @@ namespace PSMSpriter{
 					// as 1-pivot_x.
 					if(flip_h){
 						ox = ox*-1;
-						angle_diff -= 360;
-						angle_diff *= -1;
+						oangle -= 360;
+						oangle *= -1;
 						orotx -=1;
 						orotx*=-1;
 					}
@@ -140,7 +140,7 @@ namespace PSMSpriter{
 					sprite.Position = new Vector2((ox*scale)+x,(oy*scale)+y);
 					sprite.CenterSprite (new Vector2(orotx,oroty));
 					sprite.Pivot = new Vector2(orotx,oroty);
-					sprite.Rotate(Math.Deg2Rad(angle_diff));
+					sprite.Rotate(Math.Deg2Rad(oangle));
 					sprite.Scale = new Vector2(oscale_x*scale,oscale_y*scale);
 					sprite.FlipU = flip_h;
 					sprite.Color = col;

@@ -491,13 +491,13 @@ namespace TankGame
 							// Refine possibilities based on placement and other attributes...
 							if (pf.pathIsPossible (i % 20, i / 20)) {
 								possibilities [i] += PlayerProfile.getActiveProfile ().getPlacementAbility ();
-								int cops = 0;
+								int attackable = 0;
 								for (int j = 0; j < 400; j++) { // j is the potential opponent
 									if (battleGrid [j % 20, j / 20] != null && battleGrid [j % 20, j / 20].side != activeSide) {
 										Tank to = battleGrid [j % 20, j / 20];
 										// Test if can attack from here
 										if (PathFinder.canAttack (i % 20, i / 20, j % 20, j / 20, w.level)) {
-											cops++;
+											attackable++;
 											// Test if attacking this is worth it... since they cannot stop us
 
 											if (to.chips < selected.chips)
@@ -516,10 +516,10 @@ namespace TankGame
 								}
 								// One attackable enemy earns a bonus, while two or more subtract
 								// one point each.
-								if (cops == 1)
+								if (attackable == 1)
 									possibilities [i] += 1; // Try keep the player away...
 								else
-									possibilities [i] -= cops;
+									possibilities [i] -= attackable;
 							}
 						}
 
@@ -819,10 +819,10 @@ namespace TankGame
 					if (w.level.getTileId (i % 20, i / 20, 2) == 0) {
 						int rx = i % 20 - battleGrid [w.cursor_x, w.cursor_y].txp;
 						int ry = i / 20 - battleGrid [w.cursor_x, w.cursor_y].typ;
-						int b4 = getMinBet (rx, ry, battleGrid [w.cursor_x, w.cursor_y].direction);
-						if (b4 == 0)
+						int blind = getMinBet (rx, ry, battleGrid [w.cursor_x, w.cursor_y].direction);
+						if (blind == 0)
 							w.console.drawSprite (i % 20 * 32, i / 20 * 32, 4, 31);
-						if (b4 == 2)
+						if (blind == 2)
 							w.console.drawSprite (i % 20 * 32, i / 20 * 32, 3, 31);
 					}
 				}

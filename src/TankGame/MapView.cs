@@ -437,16 +437,16 @@ namespace TankGame
 				ler.Add(e);
 			}
 			
-			int xSpeed = 4;
+			int speed = 4;
 			
 			if (sel.txp * 32 + 16 < sel.x)
-				sel.x -= xSpeed;
+				sel.x -= speed;
 			else if (sel.txp * 32 + 16 > sel.x)
-				sel.x += xSpeed;
+				sel.x += speed;
 			else if (sel.typ * 32 + 16 < sel.y)
-				sel.y -= xSpeed;
+				sel.y -= speed;
 			else if (sel.typ * 32 + 16 > sel.y)
-				sel.y += xSpeed;
+				sel.y += speed;
 			
 			if (sel.typ * 32 + 16 == sel.y
 				&& sel.txp * 32 + 16 == sel.x) 
