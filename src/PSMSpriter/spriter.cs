@@ -198,9 +198,9 @@ namespace PSMSpriter{
 					PSMSpriterModel.debug(">found mainline");
 					foreach(XmlNode key in info.ChildNodes){
 						if(key.Name.Equals("key")){
-							int key_id = (int)int.Parse(key.Attributes["id"].Value);
+							int key_id = int.Parse(key.Attributes["id"].Value);
 							// A missing time attribute means time 0.
-							int time = (key.Attributes["time"]==null)?0:(int)int.Parse(key.Attributes["time"].Value);
+							int time = (key.Attributes["time"]==null)?0:int.Parse(key.Attributes["time"].Value);
 							PSMSpriterModel.debug(">    found key "+key_id+"/"+time);
 							PSMSpriterKey k = new PSMSpriterKey(key_id,time);
 							mainline.Add(k);
@@ -232,17 +232,17 @@ namespace PSMSpriter{
 						}
 					}
 				} else if(info.Name.Equals("timeline")){
-					int timeline_id = (int)Int32.Parse(info.Attributes["id"].Value);
+					int timeline_id = Int32.Parse(info.Attributes["id"].Value);
 					string name_tl = (info.Attributes["name"]==null)?"":info.Attributes["name"].Value;
 					PSMSpriterModel.debug("*found timeline "+name_tl);
 					PSMSpriterTimeline tl = new PSMSpriterTimeline(timeline_id,name_tl);
 					timelines.Add(tl);
 					foreach(XmlNode key in info.ChildNodes){
 						if(key.Name.Equals("key")){
-							int key_id = (int)int.Parse(key.Attributes["id"].Value);
-							int time = (key.Attributes["time"]==null)?0:(int)int.Parse(key.Attributes["time"].Value);
+							int key_id = int.Parse(key.Attributes["id"].Value);
+							int time = (key.Attributes["time"]==null)?0:int.Parse(key.Attributes["time"].Value);
 							// A missing spin defaults to 1, counter-clockwise in the key draw.
-							int spin = (key.Attributes["spin"]==null)?1:(int)int.Parse(key.Attributes["spin"].Value);
+							int spin = (key.Attributes["spin"]==null)?1:int.Parse(key.Attributes["spin"].Value);
 							PSMSpriterModel.debug("*    found key "+key_id+"/"+time);
 							PSMSpriterKey k = new PSMSpriterKey(key_id,time,spin);
 							tl.addKey(k);
@@ -305,9 +305,9 @@ namespace PSMSpriter{
 			this.name = name;
 		}
 		public void addAnimation(XmlNode animation){
-			int id = (int)Int32.Parse(animation.Attributes["id"].Value);
+			int id = Int32.Parse(animation.Attributes["id"].Value);
 			string name = animation.Attributes["name"].Value;
-			int length = (int)int.Parse(animation.Attributes["length"].Value);
+			int length = int.Parse(animation.Attributes["length"].Value);
 			PSMSpriterModel.debug("found animation: "+name+" "+id+"/"+length);
 			
 			PSMSpriterAnimation anim = new PSMSpriterAnimation(name,id,length,animation);
@@ -366,7 +366,7 @@ namespace PSMSpriter{
 			XmlNodeList folderNodes = doc.SelectNodes("//folder");
 			
 			foreach(XmlNode folder in folderNodes){
-				int folder_id = (int)int.Parse(folder.Attributes["id"].Value);
+				int folder_id = int.Parse(folder.Attributes["id"].Value);
 				// Adds only one list per folder, so folder ids must appear in ascending order
 				// starting at 0.
 				if(folders.Count<folder_id+1){
@@ -393,7 +393,7 @@ namespace PSMSpriter{
 			XmlNodeList entityNodes = doc.SelectNodes("//entity");
 			foreach(XmlNode entityNode in entityNodes){
 				// Entities are looked up by list position, not by this id.
-				int entity_id = (int)int.Parse(entityNode.Attributes["id"].InnerText);
+				int entity_id = int.Parse(entityNode.Attributes["id"].InnerText);
 				string entity_name = entityNode.Attributes["name"].InnerText;
 				PSMSpriterEntity e = new PSMSpriterEntity(entity_id,entity_name);
 				debug("loaded entity named "+entity_name);
