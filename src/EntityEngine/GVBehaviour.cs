@@ -46,11 +46,9 @@ namespace EntityEngine
 			
 			int xo = wo.xoffset;
 			int yo = wo.yoffset;
-			int xs = wo.console.width;
-			int ys = wo.console.height;
-			// The local ys shadows the field; this test is against the console height, not the
-			// kill line.
-			if (e.dead || (osd && (e.x > xo + xs || e.x + e.w < xo || e.y > yo + ys || e.y + e.h < yo))) {
+			int width = wo.console.width;
+			int height = wo.console.height;
+			if (e.dead || (osd && (e.x > xo + width || e.x + e.w < xo || e.y > yo + height || e.y + e.h < yo))) {
 				ler.Add (e);
 			}
 		}
